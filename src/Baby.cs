@@ -1,0 +1,46 @@
+using UnityEngine;
+
+[System.Serializable]
+[RequireComponent(typeof(CharacterController))]
+[RequireComponent(typeof(LineRenderer))]
+[RequireComponent(typeof(walk_ai), typeof(Follow))]
+public partial class Baby : MonoBehaviour
+{
+	public SpriteAnimation[] anims;
+	public int currentAnim;
+	public float hopHeight = 0.3f;
+	
+	private CharacterController controller;
+	private walk_ai walkAi;
+	private LineRenderer line;
+	private Follow follow;
+	
+	public void Start ()
+	{
+		controller = (CharacterController)gameObject.GetComponent (typeof(CharacterController));
+		walkAi = (walk_ai)gameObject.GetComponent (typeof(walk_ai));
+		line = (LineRenderer)gameObject.GetComponent (typeof(LineRenderer));
+		follow = (Follow)gameObject.GetComponent (typeof(Follow));
+
+		foreach (SpriteAnimation anim in anims)
+			anim.Start ();
+		
+		UpdateAnimations ();
+	}
+
+	public void Update ()
+	{
+		if (!walkAi.isPaused)
+			UpdateAnimations ();
+	}
+	
+	public void LateUpdate ()
+	{
+		if (currentAnim == 2 || currentAnim == 3)
+		{
+			float curIdx = anims[currentAnim].currentIdx;
+			curIdx = Mathf.Sin (Mathf.Min(curIdx, 5) / 5 * Mathf.PI) * hopHeight;
+			follow.lineDrawOffset = Vector3.up * curIdx;
+		}
+	}
+}
