@@ -15,6 +15,8 @@ public partial class Baby : MonoBehaviour
 	private LineRenderer line;
 	private Follow follow;
 	
+	private Vector3? lastPos;
+
 	public void Start ()
 	{
 		controller = (CharacterController)gameObject.GetComponent (typeof(CharacterController));
@@ -32,6 +34,12 @@ public partial class Baby : MonoBehaviour
 	{
 		if (!walkAi.isPaused)
 			UpdateAnimations ();
+	}
+	
+	public void UpdateAnimations ()
+	{
+		currentAnim = UnitAnimation.Pick (walkAi, ref lastPos, (int)BabyAnimation.FlyRight, !walkAi.CanJumpOffGround ());
+		UnitAnimation.Show (gameObject, anims[currentAnim]);
 	}
 	
 	public void LateUpdate ()

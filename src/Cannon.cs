@@ -25,6 +25,8 @@ public partial class Cannon : MonoBehaviour
 	public SpriteAnimation[] anims;
 	public int currentAnim;
 	
+	private Vector3? lastPos;
+
 	public void Start ()
 	{
 		controller = (CharacterController)gameObject.GetComponent (typeof(CharacterController));
@@ -96,6 +98,13 @@ public partial class Cannon : MonoBehaviour
 	{
 		if (!walkAi.isPaused)
 			UpdateAnimations ();
+	}
+	
+	public void UpdateAnimations ()
+	{
+		if (!UnitAnimation.IsPlaying (anims, currentAnim, (int)CannonAnimation.LaunchRight, (int)CannonAnimation.FireLeft))
+			currentAnim = UnitAnimation.Pick (walkAi, ref lastPos, (int)CannonAnimation.UsedRight, walkAi.isUsed);
+		UnitAnimation.Show (gameObject, anims[currentAnim]);
 	}
 	
 	public void LateUpdate ()

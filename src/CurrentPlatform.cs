@@ -35,19 +35,3 @@ public static class CurrentPlatform {
 	return( aspectName + "-" + platform + "-" + variableSize );
 	}
 }
-
-/// <summary>
-/// Values are used as array indexes into the uiPoses tables, so reordering them changes which
-/// layout is chosen.
-/// </summary>
-[System.Serializable]
-public enum UIBuild {
-    And512,
-    And480,
-    iPad1,
-    iPadRetina,
-    iPhone4,
-    iPhone35,
-	Standalone,
-    Undefined
-}

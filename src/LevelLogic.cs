@@ -588,6 +588,37 @@ public partial class LevelLogic : MonoBehaviour
         uiPos = uiPoses[(int)CurrentPlatform.GetPlatform()];
     }
 
+    /// <summary>
+    /// Spawns the base unit, then the cannon and rope units in the order saved for this level when
+    /// it still fits the counts (else cannons first), and opens the level paused in the order menu.
+    /// </summary>
+    public void Spawn()
+    {
+        string order = new string('C', numCannon) + new string('R', numRope);
+        char[] lastOrder = GetLastOrder();
+        if (lastOrder != null)
+        {
+            char[] sorted = (char[])lastOrder.Clone();
+            Array.Sort(sorted);
+            if (new string(sorted) == order)
+                order = new string(lastOrder);
+        }
+
+        SpawnUnit(baby);
+        foreach (char unit in order)
+            SpawnUnit(unit == 'C' ? cannon : rope);
+
+        isOrdering = true;
+        PauseNoAudioStateSwitch();
+    }
+
+    public void SpawnUnit(GameObject prefab)
+    {
+        GameObject member = (GameObject)Instantiate(prefab, spawnPoint.transform.position, prefab.transform.rotation);
+        (member.gameObject.GetComponent(typeof(walk_ai)) as walk_ai).velocity = (spawnPoint.gameObject.GetComponent(typeof(LevelSpawn)) as LevelSpawn).startingVelocity;
+        AddToTeam(member);
+    }
+
     public void SetUpTerrainZs()
     {
         GameObject foreground = GameObject.Find("/Terrain/foreground 1");

@@ -50,6 +50,8 @@ public partial class Rope : MonoBehaviour {
 
     private bool isTouching;
 
+    private Vector3? lastPos;
+
     // Use this for initialization
     public void Start () {        
         controller = (CharacterController)gameObject.GetComponent(typeof(CharacterController));
@@ -226,6 +228,24 @@ public partial class Rope : MonoBehaviour {
         }
 
 		if ( !walkAi.isPaused ) UpdateAnimations();
+    }
+    
+    public void UpdateAnimations() {
+        if (!UnitAnimation.IsPlaying(anims, currentAnim, LAUNCH_R, SHOOT_L))
+            currentAnim = UnitAnimation.Pick(walkAi, ref lastPos, (int)RopeAnimation.UsedRight, walkAi.isUsed);
+        UnitAnimation.Show(gameObject, anims[currentAnim]);
+    }
+
+    /// <summary>
+    /// Called by the hook when it latches: the unit hangs from it on a joint, and its motion passes
+    /// from walk_ai to the Rigidbody that DoLaunch gave walk_ai's velocity.
+    /// </summary>
+    public void Hook() {
+        isHooked = true;
+        MakeJoint(Vector3.Distance(transform.position, hookInstance.transform.position)).connectedBody = (Rigidbody)hookInstance.gameObject.GetComponent(typeof(Rigidbody));
+        walkAi.enabled = false;
+        rigidbody.isKinematic = false;
+        MusicManager.GetInstance().PlayRopeAttach();
     }
     
     public void OnCollisionEnter(Collision collisionInfo) {

@@ -1,6 +1,10 @@
 using System;
 
 
+/// <summary>
+/// Values are used as array indexes into the uiPoses tables, so reordering them changes which
+/// layout is chosen.
+/// </summary>
 [Serializable]
 public enum UIBuild
 {
