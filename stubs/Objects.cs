@@ -56,7 +56,6 @@ namespace UnityEngine
 			components.Add (transform);
 			Engine.live.Add (this);
 		}
-		public GameObject () : this ("New Game Object") { }
 
 		public GameObject gameObject { get { return this; } }
 		public ParticleEmitter particleEmitter { get { return (ParticleEmitter)GetComponent (typeof(ParticleEmitter)); } }

@@ -30,13 +30,7 @@ namespace UnityEngine
 		public override Bounds bounds { get { return new Bounds (transform.position + Scale (center, transform.localScale), Scale (size, transform.localScale)); } }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f;
-
-		public override Bounds bounds { get { return new Bounds (transform.position + Scale (center, transform.localScale), Scale (Vector3.one * 2 * radius, transform.localScale)); } }
-	}
+	public class SphereCollider : Collider { }
 
 	public class ControllerColliderHit
 	{
@@ -58,6 +52,9 @@ namespace UnityEngine
 		// A box of 2 x radius by height about its center.
 		public override Bounds bounds { get { return new Bounds (transform.position + Scale (center, transform.localScale), Scale (new Vector3 (2 * radius, height, 2 * radius), transform.localScale)); } }
 
+		static float Along (Vector3 v, int axis) { return axis == 0 ? v.x : v.y; }
+		static Vector3 OnAxis (int axis, float length) { return axis == 0 ? new Vector3 (length, 0, 0) : new Vector3 (0, length, 0); }
+
 		public void Move (Vector3 motion)
 		{
 			if (!enabled) return;
@@ -69,29 +66,26 @@ namespace UnityEngine
 			Vector3 start = transform.position;
 			isGrounded = false;
 			for (int axis = 0; axis < 2; ++axis) {
-				float step = axis == 0 ? motion.x : motion.y;
+				float step = Along (motion, axis);
 				ControllerColliderHit hit = null;
 				Bounds me = bounds;
 				foreach (Collider c in others) {
 					if (c.isTrigger || !(c is BoxCollider)) continue;
 					Bounds box = c.bounds;
-					float meMin = axis == 0 ? me.min.x : me.min.y, meMax = axis == 0 ? me.max.x : me.max.y;
-					float boxMin = axis == 0 ? box.min.x : box.min.y, boxMax = axis == 0 ? box.max.x : box.max.y;
+					float meMin = Along (me.min, axis), meMax = Along (me.max, axis), boxMin = Along (box.min, axis), boxMax = Along (box.max, axis);
 					// Only a box beside this one across the other axis can stop it.
-					bool across = axis == 0 ? me.min.y < box.max.y - 1e-4f && me.max.y > box.min.y + 1e-4f
-						: me.min.x < box.max.x - 1e-4f && me.max.x > box.min.x + 1e-4f;
-					if (!across) continue;
+					int across = 1 - axis;
+					if (Along (me.min, across) >= Along (box.max, across) - 1e-4f || Along (me.max, across) <= Along (box.min, across) + 1e-4f) continue;
 					float limit = step;
 					if (step > 0 && meMax <= boxMin + 1e-4f) limit = Math.Min (step, boxMin - meMax);
 					else if (step < 0 && meMin >= boxMax - 1e-4f) limit = Math.Max (step, boxMax - meMin);
 					if (limit == step) continue;
 					step = limit;
-					float sign = axis == 0 ? Math.Sign (motion.x) : Math.Sign (motion.y);
-					Vector3 normal = axis == 0 ? new Vector3 (-sign, 0, 0) : new Vector3 (0, -sign, 0);
+					Vector3 normal = OnAxis (axis, -Math.Sign (Along (motion, axis)));
 					Vector3 point = me.center + Scale (normal, me.size * -0.5f) - normal * Math.Abs (step);
 					hit = new ControllerColliderHit { collider = c, point = point, normal = normal };
 				}
-				transform.position += axis == 0 ? new Vector3 (step, 0, 0) : new Vector3 (0, step, 0);
+				transform.position += OnAxis (axis, step);
 				if (hit != null) {
 					hits.Add (hit);
 					if (hit.normal.y > 0) isGrounded = true;
