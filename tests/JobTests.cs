@@ -8,6 +8,8 @@ public class JobTests : GameTest
 	public void TitleScreenStartsAnalyticsOnceAndPlayLoadsTheFirstLevelOrTheLevelSelect ()
 	{
 		Engine.LoadLevel ("MainMenu");
+		Engine.Step ();
+		Assert.Equal ("Box", Drawn ("title_button").kind);
 		Wait (0.6f);
 		Click ("title_button");
 		Assert.Equal ("level31", Application.loadedLevelName);
@@ -51,6 +53,12 @@ public class JobTests : GameTest
 	[Fact]
 	public void LevelSelectPlaysTheLastLevelAndGoesBackToTheTitle ()
 	{
+		Engine.LoadLevel ("LevelSelect");
+		Wait (0.6f);
+		Click ("level_button_green", "Play Last");
+		Assert.Equal ("level31", Application.loadedLevelName);
+		Assert.Equal ("level31", PlayerPrefs.GetString ("lastLevel"));
+
 		PlayerPrefs.SetString ("lastLevel", "level2");
 		Engine.LoadLevel ("LevelSelect");
 		Wait (0.6f);
