@@ -77,7 +77,7 @@ namespace UnityEngine
 		{
 			Time.time += frameTime;
 			foreach (MonoBehaviour mb in Scripts ())
-				if (mb.enabled && !mb.started && !mb.destroyed) {
+				if (mb.enabled && !mb.started) {
 					mb.started = true;
 					Call (mb, "Start");
 				}
@@ -125,7 +125,7 @@ namespace UnityEngine
 		static void Run (string message)
 		{
 			foreach (MonoBehaviour mb in Scripts ())
-				if (mb.enabled && mb.started && !mb.destroyed && !mb.gameObject.destroyed) Call (mb, message);
+				if (mb.enabled && mb.started) Call (mb, message);
 		}
 
 		internal static void Awake (Component c)
@@ -210,7 +210,7 @@ namespace UnityEngine
 				if (pair.Key is Component && !(pair.Key is Transform)) CopyFields (pair.Key, pair.Value, copies);
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
-			foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>> (copies))
+			foreach (KeyValuePair<object, object> pair in copies)
 				if (pair.Value is Component && !building) Awake ((Component)pair.Value);
 			return (Object)copies[original];
 		}
