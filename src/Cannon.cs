@@ -66,7 +66,11 @@ public partial class Cannon : MonoBehaviour
 		
 		GameObject obj = LevelLogic.GetInstance().PromoteMember ();
 		if (obj == null)
+		{
+			walkAi.enabled = true;
+			isLaunched = false;
 			return;
+		}
 		
 		Quaternion shotRotation = Quaternion.AngleAxis (angle, Vector3.forward);
 		Vector3 dir = shotRotation * Vector3.right;
