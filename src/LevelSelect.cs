@@ -82,6 +82,7 @@ public class LevelSelect : MonoBehaviour
 		float sizeX = uiPos.levelButtonSize.x;
 		float sizeY = uiPos.levelButtonSize.y;
 
+		onPage = levelList.list.Length - startLevel - 1;
 		for (int i = startLevel; i < levelList.list.Length; ++i)
 		{
 			curX += sizeX + uiPos.padding;
@@ -199,7 +200,7 @@ public class LevelSelect : MonoBehaviour
 			if (GUI.Button (uiPos.prevPagePos, string.Empty, "arrow_left_grey"))
 				MusicManager.GetInstance().PlayClickFailed();
 		
-		if (startLevel + onPage < levelList.list.Length)
+		if (startLevel + onPage + 1 < levelList.list.Length)
 		{
 			if (GUI.Button (uiPos.nextPagePos, string.Empty, "arrow_right_blue"))
 			{

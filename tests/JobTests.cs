@@ -48,6 +48,13 @@ public class JobTests : GameTest
 		Click ("arrow_left_blue");
 		Click ("level_button_active", "Cannon");
 		Assert.Equal ("level1", Application.loadedLevelName);
+
+		// A layout that holds every level shows them all from the first, with no next page.
+		Engine.LoadLevel ("LevelSelect");
+		((LevelSelect)UnityEngine.Object.FindObjectOfType (typeof(LevelSelect))).uiPos.levelSelectPos = new Rect (100, 120, 560, 1000);
+		Wait (0.6f);
+		Assert.NotNull (Drawn ("level_button_active", "Weebo"));
+		Assert.NotNull (Drawn ("arrow_right_grey"));
 	}
 
 	[Fact]
