@@ -87,7 +87,7 @@ public class walk_ai : MonoBehaviour
 	public void OnControllerColliderHit(ControllerColliderHit hit)
     {
 		float angle = Vector3.Angle (hit.normal, Vector3.right);
-		if (angle == 0)
+		if (angle < 1)
 		{
 			direction = 1;
 			
@@ -96,7 +96,7 @@ public class walk_ai : MonoBehaviour
 			Instantiate (wallParticle, hit.point + wallParticle.transform.position.z*Vector3.forward - transform.position.z*Vector3.forward, Quaternion.identity);
 			MusicManager.GetInstance().PlayWallBounce();
 		}
-		else if (angle == 180)
+		else if (angle > 179)
 		{
 			direction = -1;
 			

@@ -91,5 +91,9 @@ public class PlayTests : GameTest
 		Wait (5);
 		Assert.True (Logged ("Sound wallBounce") > 0);
 		Assert.Equal (-1, Get<walk_ai> (rope).direction);
+
+		// A wall whose normal is a hair off the horizontal still sends it back.
+		Get<walk_ai> (rope).OnControllerColliderHit (new ControllerColliderHit { normal = new Vector3 (1, 0.001f, 0) });
+		Assert.Equal (1, Get<walk_ai> (rope).direction);
 	}
 }
