@@ -144,10 +144,9 @@ public partial class LevelLogic : MonoBehaviour
 
         float particleZ = topUnit.transform.position.z;
 
-        // Offset from the top unit to the victory object, but z is overwritten with the unit's own
-        // z, so the Move call also shifts the unit in depth by that amount.
+        // Offset from the top unit to the victory object in x and y; the unit keeps its depth.
         Vector3 pillarMove = victObj.transform.position - topUnit.transform.position;
-        pillarMove.z = topUnit.transform.position.z;
+        pillarMove.z = 0;
         (topUnit.gameObject.GetComponent(typeof(CharacterController)) as CharacterController).Move(pillarMove);
 
         // The particle spawn is taken after the Move so it appears where the unit lands.
