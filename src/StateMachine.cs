@@ -129,8 +129,9 @@ public class StateMachine {
 		foreach(MethodInfo curMethod in methods) {
 			if (curMethod.Name.ToLower() == name.ToLower()) {
 				// The false argument means a method whose signature does not match returns null
-				// rather than throwing.
-				return((stateCallback)System.Delegate.CreateDelegate(typeof(stateCallback), o, curMethod, false));
+				// rather than throwing; such a method is passed over.
+				stateCallback callback = (stateCallback)System.Delegate.CreateDelegate(typeof(stateCallback), o, curMethod, false);
+				if (callback != null) return(callback);
 			}
 		}
 		// A missing handler becomes a do-nothing delegate so callers never need a null check.
@@ -141,7 +142,8 @@ public class StateMachine {
 	public virtual determineEdgeCondition FindMethodBool(object o, System.Type type, MethodInfo[] methods, string name) {	
 		foreach(MethodInfo curMethod in methods) {
 			if (curMethod.Name.ToLower() == name.ToLower()) {
-				return((determineEdgeCondition)System.Delegate.CreateDelegate(typeof(determineEdgeCondition), o, curMethod, false));
+				determineEdgeCondition condition = (determineEdgeCondition)System.Delegate.CreateDelegate(typeof(determineEdgeCondition), o, curMethod, false);
+				if (condition != null) return(condition);
 			}
 		}
 		return(this.ReturnsTrue);
