@@ -4,7 +4,7 @@ using UnityEngine;
 [RequireComponent(typeof(CharacterController))]
 [RequireComponent(typeof(LineRenderer))]
 [RequireComponent(typeof(walk_ai), typeof(Follow))]
-public partial class Baby : MonoBehaviour
+public class Baby : MonoBehaviour
 {
 	public SpriteAnimation[] anims;
 	public int currentAnim;

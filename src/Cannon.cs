@@ -3,7 +3,7 @@ using UnityEngine;
 [System.Serializable]
 [RequireComponent(typeof(walk_ai))]
 [RequireComponent(typeof(CharacterController))]
-public partial class Cannon : MonoBehaviour
+public class Cannon : MonoBehaviour
 {
 	public float gravity = 1f;
 	public float shotPower = 2.0f;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [Serializable]
-public partial class LevelLogic : MonoBehaviour
+public class LevelLogic : MonoBehaviour
 {
     public int numCannon;
     public int numRope;

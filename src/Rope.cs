@@ -3,7 +3,7 @@ using UnityEngine;
 [System.Serializable]
 [RequireComponent (typeof (CharacterController), typeof (SphereCollider))]
 [RequireComponent (typeof (walk_ai))]
-public partial class Rope : MonoBehaviour {
+public class Rope : MonoBehaviour {
     public float gravity = 1.0f;
     public float shotPower = 2.0f;
     public float angle = 45.0f;
