@@ -44,7 +44,7 @@ public class Baby : MonoBehaviour
 	
 	public void LateUpdate ()
 	{
-		if (currentAnim == 2 || currentAnim == 3)
+		if (currentAnim == (int)BabyAnimation.WalkRight || currentAnim == (int)BabyAnimation.WalkLeft)
 		{
 			float curIdx = anims[currentAnim].currentIdx;
 			curIdx = Mathf.Sin (Mathf.Min(curIdx, 5) / 5 * Mathf.PI) * hopHeight;

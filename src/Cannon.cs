@@ -51,9 +51,9 @@ public class Cannon : MonoBehaviour
 		launchTimer = launchTimerDuration;
 
 		if (walkAi.direction > 0)
-			currentAnim = 6;
+			currentAnim = (int)CannonAnimation.LaunchRight;
 		else
-			currentAnim = 7;
+			currentAnim = (int)CannonAnimation.LaunchLeft;
 		
 		anims[currentAnim].Reset ();
 		
@@ -89,9 +89,9 @@ public class Cannon : MonoBehaviour
 			+ offsetDir*shotParticleSpawnDist, Quaternion.identity);
 
 		if (walkAi.direction > 0)
-			currentAnim = 8;
+			currentAnim = (int)CannonAnimation.FireRight;
 		else
-			currentAnim = 9;
+			currentAnim = (int)CannonAnimation.FireLeft;
 		
 		anims[currentAnim].Reset ();
 		
