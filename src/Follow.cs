@@ -72,7 +72,7 @@ public class Follow : MonoBehaviour
 				transform.localScale = dist * Vector3.one;
 			}
 		}
-		else if (targetPositions.length > 0 && Vector3.Distance(targetPos, (Vector3)targetPositions[(0)]) >= minSpacing)
+		else if (targetPositions.length > 0 && Vector3.Distance(targetPos, (Vector3)targetPositions[0]) >= minSpacing)
 			walkAi.targetPos = (Vector3)targetPositions.shift ();
 		else if (((walk_ai)target.gameObject.GetComponent(typeof(walk_ai))).CanJumpOffGround ())
 			walkAi.targetPos.y = GetBottomAdjustedPos(target).y;

@@ -703,7 +703,7 @@ public class LevelLogic : MonoBehaviour
 
     public void SetCamFollow()
     {
-        GameObject topUnit = activeTeam[activeTeam.Count - 1] as GameObject;
+        GameObject topUnit = activeTeam[activeTeam.Count - 1];
         (cam.gameObject.GetComponent(typeof(CamFollow)) as CamFollow).target = topUnit;
     }
 
@@ -809,7 +809,7 @@ public class LevelLogic : MonoBehaviour
 
     public void Clump()
     {
-        GameObject topUnit = activeTeam[activeTeam.Count - 1] as GameObject;
+        GameObject topUnit = activeTeam[activeTeam.Count - 1];
         for (int i = 0; i < activeTeam.Count; ++i)
         {
             (activeTeam[i].gameObject.GetComponent(typeof(Follow)) as Follow).isFollowingClose = true;
@@ -884,7 +884,7 @@ public class LevelLogic : MonoBehaviour
                 // Abilities are fired only while a unit other than the base unit is on top.
                 if (!isPaused && !preVictory && !gameOver && activeTeam.Count > 1)
                 {
-                    GameObject topUnit = activeTeam[activeTeam.Count - 1] as GameObject;
+                    GameObject topUnit = activeTeam[activeTeam.Count - 1];
                     Cannon cannonAbility = topUnit.gameObject.GetComponent(typeof(Cannon)) as Cannon;
                     Rope ropeAbility = topUnit.gameObject.GetComponent(typeof(Rope)) as Rope;
 

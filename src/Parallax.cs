@@ -26,7 +26,7 @@ public class Parallax : MonoBehaviour {
 	public virtual void Update () {
 		Vector3 pos = transform.position;
 		pos.x = center + (cam.transform.position.x - camCenter) * speed + 
-								Mathf.Sin( ( Time.realtimeSinceStartup * swaySpeed ) - (phase * (float)Mathf.PI) ) * speed * swayAmount;
+								Mathf.Sin( ( Time.realtimeSinceStartup * swaySpeed ) - (phase * Mathf.PI) ) * speed * swayAmount;
 		transform.position = pos;
 	}
 }

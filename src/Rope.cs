@@ -174,12 +174,12 @@ public class Rope : MonoBehaviour {
             // speedBoost times its velocity; for example, with a speed of 6 and speedBoost 1.5 the
             // next member gets 2.5 times the current velocity.
             if (rigidbody.velocity.magnitude > jumpMagnitude && (rigidbody.velocity.y < 0 || rigidbody.velocity.y > jumpMagnitude)) {
-                tempVel = speedBoost * rigidbody.rigidbody.velocity;
+                tempVel = speedBoost * rigidbody.velocity;
             } else if (stableTimer >= stableTimerDuration) {
                 tempVel = Vector3.zero;
             }
 
-			((walk_ai)(newWeebo.gameObject.GetComponent(typeof(walk_ai)))).velocity = rigidbody.velocity + tempVel;
+			((walk_ai)newWeebo.gameObject.GetComponent(typeof(walk_ai))).velocity = rigidbody.velocity + tempVel;
         }
     }
 
@@ -191,7 +191,7 @@ public class Rope : MonoBehaviour {
         Vector3 weeboVel = walkAi.velocity;
         GameObject newWeebo = LevelLogic.GetInstance().PromoteMember();
         if ( newWeebo == null ) return;
-        ((walk_ai)(newWeebo.gameObject.GetComponent(typeof(walk_ai)))).velocity = weeboVel;
+        ((walk_ai)newWeebo.gameObject.GetComponent(typeof(walk_ai))).velocity = weeboVel;
 		walkAi.isUsed = true;
         line.enabled = false;
         Destroy(hookInstance);        
