@@ -25,6 +25,5 @@ public class AudioState {
         victoryMusicVol = v;
 		sfxVol = s;
         resetsMusic = r;
-		return;
 		}
 	}

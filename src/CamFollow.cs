@@ -53,12 +53,11 @@ public class CamFollow : MonoBehaviour {
 	    pos.z = gotoPos.z - distance;
 	    
         //zoom
-	    var z = minZoom + Mathf.Max(velocity.magnitude - minSpeed, 0.0f) * velocityScaling;
-        if (isZoomedOut) z = maxZoom;
-	    z = Mathf.Lerp(camera.orthographicSize, z, damping.z * Time.deltaTime);
-	    z = Mathf.Max(z, minZoom);
-	    z = Mathf.Min(z, maxZoom);
-	    var zoom = z;
+	    var zoom = minZoom + Mathf.Max(velocity.magnitude - minSpeed, 0.0f) * velocityScaling;
+        if (isZoomedOut) zoom = maxZoom;
+	    zoom = Mathf.Lerp(camera.orthographicSize, zoom, damping.z * Time.deltaTime);
+	    zoom = Mathf.Max(zoom, minZoom);
+	    zoom = Mathf.Min(zoom, maxZoom);
 	    
 	    var halfWidth = zoom * camera.aspect;
 	    
@@ -68,7 +67,7 @@ public class CamFollow : MonoBehaviour {
 	    pos.y = Mathf.Max(camBounds.yMin, pos.y - zoom) + zoom;
 	    pos.y = Mathf.Min(camBounds.yMax, pos.y + zoom) - zoom;
 	 
-	    camera.orthographicSize = z;
+	    camera.orthographicSize = zoom;
 	    transform.position = pos; 
 	    // Looks straight ahead along z at the target's depth.
 	    pos.z = gotoPos.z;

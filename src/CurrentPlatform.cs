@@ -23,11 +23,8 @@ public static class CurrentPlatform {
 	}
 	
 	static public string GetPlatformString() {
-	string aspectName = null;
-	string variableSize = "";
-
-	aspectName = "Win";
-	variableSize = "Win";
+	string aspectName = "Win";
+	string variableSize = "Win";
 		
 	// Let's build a string which gets these two variables concatenated together.
 	string platform = GetPlatform().ToString();

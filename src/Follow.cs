@@ -37,8 +37,6 @@ public class Follow : MonoBehaviour
 		walkAi.targetPos = startPos;
 		
 		line = (LineRenderer)gameObject.GetComponent (typeof(LineRenderer));
-		
-		Rigidbody body = (Rigidbody)gameObject.GetComponent (typeof(Rigidbody));
 	}
 
 	public void OnControllerColliderHit(ControllerColliderHit hit)

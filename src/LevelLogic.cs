@@ -623,9 +623,8 @@ public class LevelLogic : MonoBehaviour
         GameObject foreground = GameObject.Find("/Terrain/foreground 1");
         if (foreground != null)
         {
-            float foregroundZ = terrainPositions.foregroundPos;
             Vector3 position = foreground.transform.position;
-            position.z = foregroundZ;
+            position.z = terrainPositions.foregroundPos;
             foreground.transform.position = position;
         }
         else
@@ -638,9 +637,8 @@ public class LevelLogic : MonoBehaviour
         GameObject spawnPoint = GameObject.Find("/SpawnPoint");
         if (spawnPoint != null)
         {
-            float spawnZ = terrainPositions.characterPos;
             Vector3 position = spawnPoint.transform.position;
-            position.z = spawnZ;
+            position.z = terrainPositions.characterPos;
             spawnPoint.transform.position = position;
             (spawnPoint.gameObject.GetComponent(typeof(LevelSpawn)) as LevelSpawn).zPos = terrainPositions.characterPos;
         }
@@ -761,9 +759,8 @@ public class LevelLogic : MonoBehaviour
     {
         (member.gameObject.GetComponent(typeof(walk_ai)) as walk_ai).isUsed = true;
 
-        float characterBackZ = terrainPositions.characterBackPos;
         Vector3 position = member.transform.position;
-        position.z = characterBackZ;
+        position.z = terrainPositions.characterBackPos;
         member.transform.position = position;
 
         (member.gameObject.GetComponent(typeof(walk_ai)) as walk_ai).velocity = Vector3.zero;
@@ -1020,9 +1017,7 @@ public class LevelLogic : MonoBehaviour
     {
         if (PlayerPrefs.HasKey(Application.loadedLevelName + "_Order"))
         {
-            string primitives = PlayerPrefs.GetString(Application.loadedLevelName + "_Order");
-            char[] lastOrder = primitives.ToCharArray();
-            return lastOrder;
+            return PlayerPrefs.GetString(Application.loadedLevelName + "_Order").ToCharArray();
         }
         else
         {

@@ -132,24 +132,20 @@ public class Rope : MonoBehaviour {
 		tempJoint.angularYMotion = ConfigurableJointMotion.Free;
 		tempJoint.angularZMotion = ConfigurableJointMotion.Locked;
 
-        // A very short hit distance still gets at least ropeMinLength of rope.
-        float length2 = Mathf.Max(length, ropeMinLength);
-                        
         var linLimit = tempJoint.linearLimit;
         
-        linLimit.limit = length2;
+        // A very short hit distance still gets at least ropeMinLength of rope.
+        linLimit.limit = Mathf.Max(length, ropeMinLength);
         tempJoint.linearLimit = linLimit;
         
-        var tempBounce = ropeBounciness;
         // linearLimit is a struct, so each change is read, edited and written back; writing only
         // the local copy would have no effect.
         linLimit = tempJoint.linearLimit;
-        linLimit.bounciness = tempBounce;
+        linLimit.bounciness = ropeBounciness;
         tempJoint.linearLimit = linLimit;
         
-        var tempDamper = ropeDamper;
         linLimit = tempJoint.linearLimit;
-        linLimit.damper = tempDamper;
+        linLimit.damper = ropeDamper;
         tempJoint.linearLimit = linLimit;
  
         return tempJoint;
