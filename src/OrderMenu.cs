@@ -186,7 +186,7 @@ public class OrderMenu : MonoBehaviour {
 		int mySlot = GetButtonSlot(button);
 		
 		// move your new spot back to active.
-		GameObject temp = logic.activeTeam[button+1];
+		GameObject member = logic.activeTeam[button+1];
 
 		// pull from the table and reposition
 		logic.activeTeam.RemoveAt(button + 1);
@@ -196,7 +196,7 @@ public class OrderMenu : MonoBehaviour {
 		
 		// insert snugly behind the leader. everybody else needs to move up one.
 		for (int i = (logic.activeTeam.Count - 2); i >= mySlot + 1; --i) logic.activeTeam[i+1] = logic.activeTeam[i];
-		logic.activeTeam[mySlot+1] = temp;
+		logic.activeTeam[mySlot+1] = member;
 		
 		// Buttons are rebuilt from the new order so their positions snap back to the grid.
 		InitTeamButtons();

@@ -91,8 +91,8 @@ public class Rope : MonoBehaviour {
         rigidbody.velocity = walkAi.velocity;
         // Rotating right by angle about z gives the shot direction; at 45 degrees that is about
         // (0.71, 0.71, 0) before mirroring and scaling by shotPower.
-        Quaternion temp = Quaternion.AngleAxis(angle, Vector3.forward);
-        Vector3 launchDir = temp * Vector3.right;
+        Quaternion shotRotation = Quaternion.AngleAxis(angle, Vector3.forward);
+        Vector3 launchDir = shotRotation * Vector3.right;
         launchDir.x *= walkAi.direction;
         Vector3 particleDir = launchDir;
 
@@ -119,36 +119,36 @@ public class Rope : MonoBehaviour {
     /// may spin freely except about z.
     /// </summary>
     public ConfigurableJoint MakeJoint(float length) {
-        ConfigurableJoint tempJoint = (ConfigurableJoint) gameObject.AddComponent(typeof(ConfigurableJoint));
-		tempJoint.anchor = Vector3.zero;
-		tempJoint.axis = Vector3.down;
-		tempJoint.secondaryAxis = Vector3.back;
+        ConfigurableJoint joint = (ConfigurableJoint) gameObject.AddComponent(typeof(ConfigurableJoint));
+		joint.anchor = Vector3.zero;
+		joint.axis = Vector3.down;
+		joint.secondaryAxis = Vector3.back;
 		
-		tempJoint.xMotion = ConfigurableJointMotion.Locked;
-		tempJoint.yMotion = ConfigurableJointMotion.Limited;
-		tempJoint.zMotion = ConfigurableJointMotion.Limited;
+		joint.xMotion = ConfigurableJointMotion.Locked;
+		joint.yMotion = ConfigurableJointMotion.Limited;
+		joint.zMotion = ConfigurableJointMotion.Limited;
 
-		tempJoint.angularXMotion = ConfigurableJointMotion.Free;
-		tempJoint.angularYMotion = ConfigurableJointMotion.Free;
-		tempJoint.angularZMotion = ConfigurableJointMotion.Locked;
+		joint.angularXMotion = ConfigurableJointMotion.Free;
+		joint.angularYMotion = ConfigurableJointMotion.Free;
+		joint.angularZMotion = ConfigurableJointMotion.Locked;
 
-        var linLimit = tempJoint.linearLimit;
+        var linLimit = joint.linearLimit;
         
         // A very short hit distance still gets at least ropeMinLength of rope.
         linLimit.limit = Mathf.Max(length, ropeMinLength);
-        tempJoint.linearLimit = linLimit;
+        joint.linearLimit = linLimit;
         
         // linearLimit is a struct, so each change is read, edited and written back; writing only
         // the local copy would have no effect.
-        linLimit = tempJoint.linearLimit;
+        linLimit = joint.linearLimit;
         linLimit.bounciness = ropeBounciness;
-        tempJoint.linearLimit = linLimit;
+        joint.linearLimit = linLimit;
         
-        linLimit = tempJoint.linearLimit;
+        linLimit = joint.linearLimit;
         linLimit.damper = ropeDamper;
-        tempJoint.linearLimit = linLimit;
+        joint.linearLimit = linLimit;
  
-        return tempJoint;
+        return joint;
     }
         
     /// <summary>
@@ -164,18 +164,18 @@ public class Rope : MonoBehaviour {
             GameObject newWeebo = LevelLogic.GetInstance().PromoteMember();
             if ( newWeebo == null ) return;
                             
-            var tempVel = jumpVector;
-            tempVel.x *= walkAi.direction;
+            var bonusVel = jumpVector;
+            bonusVel.x *= walkAi.direction;
             // A fast swing that is falling, or climbing faster than jumpMagnitude, passes on
             // speedBoost times its velocity; for example, with a speed of 6 and speedBoost 1.5 the
             // next member gets 2.5 times the current velocity.
             if (rigidbody.velocity.magnitude > jumpMagnitude && (rigidbody.velocity.y < 0 || rigidbody.velocity.y > jumpMagnitude)) {
-                tempVel = speedBoost * rigidbody.velocity;
+                bonusVel = speedBoost * rigidbody.velocity;
             } else if (stableTimer >= stableTimerDuration) {
-                tempVel = Vector3.zero;
+                bonusVel = Vector3.zero;
             }
 
-			((walk_ai)newWeebo.gameObject.GetComponent(typeof(walk_ai))).velocity = rigidbody.velocity + tempVel;
+			((walk_ai)newWeebo.gameObject.GetComponent(typeof(walk_ai))).velocity = rigidbody.velocity + bonusVel;
         }
     }
 

@@ -75,7 +75,7 @@ public class SpriteAnimation {
 		
 	public virtual float ModulusF(float dividend, float divisor) {
 		// A float remainder by truncation; for example, 7.5 mod 2 gives 1.5.
-		int dividendsInQuotient = (int)(dividend/divisor);
-		return(dividend - (dividendsInQuotient*divisor));
+		int quotient = (int)(dividend/divisor);
+		return(dividend - (quotient*divisor));
 	}
 }
