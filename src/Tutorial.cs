@@ -253,9 +253,7 @@ public class Tutorial : MonoBehaviour {
 
     public virtual void Update ()
     {
-        // Only the Visible check matters here; the first two conditions always hold when it does.
-        if (showState != ShowState.Hidden && showState != ShowState.PostDismiss &&
-            showState == ShowState.Visible && (logic.IsButtonUpTutorial() && CanDismiss()))
+        if (showState == ShowState.Visible && logic.IsButtonUpTutorial() && CanDismiss())
             DismissTutorial();
 
         if (dismissTimer > 0)
@@ -280,10 +278,7 @@ public class Tutorial : MonoBehaviour {
             PressAction(pressedText, pressedLabel);
 
         if (!buttonIsPressed && lastButtonIsPressed)
-        {
             ReleaseAction(pressedText, pressedLabel);
-            buttonIsPressed = false;
-        }
 
         lastButtonIsPressed = buttonIsPressed;
 
@@ -543,13 +538,11 @@ public class Tutorial : MonoBehaviour {
             result = GUI.RepeatButton(pos, text, label);
             if (result)
             {
-                buttonIsPressed = true;
                 pressedText = text;
                 pressedLabel = label;
             }
 
-            // Overwrites the flag set above with the same result, so a frame without a press
-            // clears it.
+            // A frame without a press clears the flag.
             buttonIsPressed = result;
         }
         else

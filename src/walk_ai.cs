@@ -120,9 +120,9 @@ public class walk_ai : MonoBehaviour
 				
 				move.z = 0;
 				if (!isFollowingClose)
-					move.y = move.y + -0.02f;
+					move.y -= 0.02f;
 				else
-					move.y = move.y + 0.02f;
+					move.y += 0.02f;
 				
 				if (!isPaused)
 					controller.Move (move);
